@@ -1,0 +1,16 @@
+using System;
+using System.IO.Ports;
+using System.Windows.Forms;
+
+namespace ConsoleSerial
+{
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            System.Windows.Forms.Application.Run(new ConsoleGUI());
+        }
+
+    }
+}
