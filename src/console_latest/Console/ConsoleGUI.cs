@@ -43,7 +43,15 @@ namespace ConsoleSerial
                 Disconnect();
                 return;
             }
-            consoleSerial.Connect(portBox.Text, (int)baudBox.SelectedItem);
+            try
+            {
+                consoleSerial.Connect(portBox.Text, (int)baudBox.SelectedItem);
+            }
+            catch (Exception ex)
+            {
+                outputBox.AppendText(ex.Message + Environment.NewLine);
+                return;
+            }
             connectButton.Text = "Disconnect";
             readTimer.Start();
         }
@@ -57,15 +65,7 @@ namespace ConsoleSerial
 
         private void ReadTick(object sender, EventArgs e)
         {
-            try
-            {
-                outputBox.AppendText(consoleSerial.ReadBuffer() + consoleSerial.Read());
-            }
-            catch (InvalidOperationException ex)
-            {
-                outputBox.AppendText(ex.Message + Environment.NewLine);
-                Disconnect();
-            }
+            outputBox.AppendText(consoleSerial.ReadBuffer() + consoleSerial.Read());
         }
 
         private void SendClick(object sender, EventArgs e)

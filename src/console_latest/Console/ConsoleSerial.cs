@@ -35,6 +35,7 @@ namespace ConsoleSerial
             catch (Exception e)
             {
                 SentrySdk.CaptureException(e);
+                throw;
             }
         }
 

@@ -65,14 +65,13 @@ namespace ConsoleSerial
         }
 
         [Fact]
-        public void ConnectWithNoPortShowsPortNotOpen()
+        public void ConnectWithNoPortShowsWhyOpenFailed()
         {
             ConsoleGUI gui = new ConsoleGUI();
             gui.Show();
             gui.connectButton.PerformClick();
-            Until(() => gui.connectButton.Text == "Connect");
-            Assert.Contains("port is not open", gui.outputBox.Text);
             Assert.Equal("Connect", gui.connectButton.Text);
+            Assert.Contains("No such file", gui.outputBox.Text);
             gui.Close();
         }
     }
