@@ -95,7 +95,7 @@ namespace ConsoleSerial
 
         private void DataReceivedHandler(object sender, SerialDataReceivedEventArgs e)
         {
-            SerialPort? sp = (SerialPort?)sender;
+            SerialPort sp = (SerialPort)sender;
             if (sp != null)
             {
                 string s = sp.ReadExisting();
