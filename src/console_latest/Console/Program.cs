@@ -9,7 +9,7 @@ namespace ConsoleSerial
         [STAThread]
         static void Main()
         {
-            System.Windows.Forms.Application.Run(new ConsoleGUI());
+            Application.Run(new ConsoleGUI());
         }
 
     }
