@@ -32,7 +32,7 @@ namespace ConsoleSerial
                 ConsoleGUI gui = new ConsoleGUI();
                 gui.Show();
                 Assert.Equal(new ConsoleSerial().BaudRatesAvailable, gui.baudBox.Items.Cast<int>());
-                Assert.Equal(2000000, gui.baudBox.SelectedItem);
+                Assert.Equal(new ConsoleSerial().DefaultBaudRate, gui.baudBox.SelectedItem);
                 gui.portBox.Text = near;
                 gui.connectButton.PerformClick();
                 using (FileStream device = new FileStream(far, FileMode.Open))
